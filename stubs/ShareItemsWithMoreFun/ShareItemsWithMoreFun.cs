@@ -1,6 +1,7 @@
 // Stand-in for the ShareItemsWithMoreFun mod: which local players opened each chest and closed
 // each multishop, and how many local players there are.
 using System.Collections.Generic;
+using System.Linq;
 using RoR2;
 using UnityEngine;
 
@@ -46,7 +47,7 @@ namespace ShareItemsWithMoreFun
 
         public static bool ClosedForAllLocalPlayers(MultiShopController shop)
         {
-            return closedBy.TryGetValue(shop, out var players) && players.Count >= LocalPlayers;
+            return closedBy.TryGetValue(shop, out var players) && Enumerable.Range(0, LocalPlayers).All(players.Contains);
         }
     }
 }
